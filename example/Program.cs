@@ -21,7 +21,9 @@ public static class Program
 			if (words[0] == "quit")
 				break;
 			Console.WriteLine("> " + line.Trim());
-			Console.WriteLine(Command(words));
+			var answer = Command(words);
+			if (answer != "")
+				Console.WriteLine(answer);
 		}
 	}
 
@@ -131,7 +133,6 @@ public static class Program
 		var enemy = BaseEnemy.main;
 		var battle = BattleManager.main;
 		var lasers = enemy.GetComponent<BulletManager>().lasers;
-		var music = AudioManager.Instance.GetComponent<AudioSource>();
 		string Shown(GameObject g, string what) => g.activeInHierarchy ? " [" + what + "]" : "";
 		return "enemy: " + enemy.enemyName.text + "  HP " + enemy.hpSlider.value + "/" + enemy.hpSlider.maxValue
 			+ (enemy.enemyDamage.enabled ? "  damage " + enemy.enemyDamage.text : "")
@@ -140,7 +141,7 @@ public static class Program
 			+ "\nplayer: " + battle.hpText.text + " at " + battle.pcPosition.position + "  power " + battle.GetPower()
 			+ "  " + battle.turnText.text + (BattleManager.isDeath ? "  dead" : "")
 			+ "\nlasers: " + lasers.Count + string.Concat(lasers.Select(l => "\n  " + (l.isFlying ? "flying" : "warning") + " at " + l.transform.position + " width " + l.weight))
-			+ "\nmusic: " + (music != null && music.isPlaying ? AudioManager.Instance.bgmName : "none")
+			+ "\nmusic: " + (AudioManager.Instance.PlayingBGM() ?? "none")
 			+ Shown(enemy.icon1, "swipe hint") + Shown(enemy.icon2, "target spot at " + enemy.icon2.transform.position) + Shown(enemy.icon3, "approach hint")
 			+ Shown(battle.gameOver, "game over: continue") + Shown(enemy.skipButton.gameObject, "skip")
 			+ Shown(enemy.endroll.gameObject, "end roll") + Shown(enemy.stageResult, "stage result");

@@ -30,8 +30,12 @@ public class AudioManager : MonoBehaviour {
         }
     }
 
-    /// <summary>The track last started by OnPlayBGM or OnOneShotPlayBGM.</summary>
-    public string bgmName { get; private set; }
+    string bgmName;
+
+    /// <summary>The track playing now, or null.</summary>
+    public string PlayingBGM() {
+        return bgmSource != null && bgmSource.isPlaying ? bgmName : null;
+    }
 
     AudioSource bgmSource;
     Coroutine fade;
