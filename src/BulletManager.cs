@@ -53,7 +53,9 @@ public class BulletManager : MonoBehaviour {
         for (int i = 0; i < max; i++) {
             float t = max == 1 ? 0.5f : (float)i / (max - 1);
             Vector2 start = new Vector2(center.x + Mathf.Lerp(left, right, t) * r.width / 2, center.y + r.yMax);
-            Vector2 heading = pc == 1 ? ((Vector2)BattleManager.main.pcPosition.position - start).normalized : new Vector2(0, -1);
+            Vector2 aim = (Vector2)BattleManager.main.pcPosition.position - start;
+            // A player standing on the launch point is met straight down.
+            Vector2 heading = pc == 1 && aim.magnitude > 0 ? aim.normalized : new Vector2(0, -1);
             Create(start, heading, 0.15f * launch.IndexOf(i), speedrate, weight, length);
         }
     }

@@ -200,16 +200,12 @@ namespace UnityEngine
 			p?.children.Add(this);
 			if (worldPositionStays) position = world;
 		}
-
-		public int childCount => children.Count;
-		public Transform GetChild(int i) => children[i];
 	}
 
 	public struct Rect
 	{
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public Vector2 center => new Vector2(x + width / 2, y + height / 2);
 		public float xMin => x;
 		public float yMin => y;
 		public float xMax => x + width;
@@ -307,11 +303,6 @@ namespace UnityEngine
 			if (co == null) return;
 			co.done = true;
 			routines.Remove(co);
-		}
-
-		public void StopAllCoroutines()
-		{
-			foreach (var co in routines.ToList()) StopCoroutine(co);
 		}
 	}
 
@@ -492,7 +483,6 @@ namespace UnityEngine
 	{
 		public static void Log(object message) => Console.WriteLine(message);
 		public static void LogWarning(object message) => Console.WriteLine(message);
-		public static void LogError(object message) => Console.Error.WriteLine(message);
 	}
 
 	/// <summary>
@@ -616,13 +606,6 @@ namespace UnityEngine
 		{
 			if (isPlaying) pausedAt = Time.realtimeSinceStartup;
 		}
-
-		public void UnPause()
-		{
-			if (pausedAt < 0) return;
-			startedAt += Time.realtimeSinceStartup - pausedAt;
-			pausedAt = -1;
-		}
 	}
 
 	public static class Mathf
@@ -635,8 +618,6 @@ namespace UnityEngine
 		public static float Sin(float f) => MathF.Sin(f);
 		public static float Cos(float f) => MathF.Cos(f);
 		public static float Atan2(float y, float x) => MathF.Atan2(y, x);
-		public static float Abs(float f) => MathF.Abs(f);
-		public static float Min(float a, float b) => MathF.Min(a, b);
 		public static float Max(float a, float b) => MathF.Max(a, b);
 	}
 
@@ -674,7 +655,6 @@ namespace UnityEngine
 		public Vector3(float x, float y, float z = 0) { this.x = x; this.y = y; this.z = z; }
 		public static Vector3 zero => new Vector3(0, 0, 0);
 		public static Vector3 one => new Vector3(1, 1, 1);
-		public static Vector3 up => new Vector3(0, 1, 0);
 		public static Vector3 down => new Vector3(0, -1, 0);
 		public static Vector3 right => new Vector3(1, 0, 0);
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
@@ -692,7 +672,6 @@ namespace UnityEngine
 		public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public static Color white => new Color(1, 1, 1);
 		public static Color red => new Color(1, 0, 0);
-		public static Color yellow => new Color(1, 0.92f, 0.016f);
 	}
 }
 
