@@ -69,7 +69,8 @@ public class LaserManager : MonoBehaviour {
 
         BulletManager bm = BaseEnemy.main.GetComponent<BulletManager>();
         Vector2 center = bm.moverect.position;
-        if (Vector2.Distance(Head(), center) > bm.Radius() && Vector2.Distance(Tail(), center) > bm.Radius()) {
+        float radius = bm.Radius();
+        if (Vector2.Distance(Head(), center) > radius && Vector2.Distance(Tail(), center) > radius) {
             bm.Remove(this);
         }
     }
