@@ -5,13 +5,18 @@ using System.Collections;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 
 public static class Program
 {
 	public static void Main(string[] args)
 	{
-		BattleScene.Start(args.Length > 0 ? int.Parse(args[0]) : 1);
+		if ((args.Length > 0 ? Stage(args, 0) : 1) is not int stage)
+		{
+			Console.WriteLine("the argument is a stage from 0 to 6");
+			Environment.ExitCode = 2;
+			return;
+		}
+		BattleScene.Start(stage);
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
@@ -27,7 +32,13 @@ public static class Program
 		}
 	}
 
-	static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+	/// <summary>The number in words[i], or null where it is missing or unreadable.</summary>
+	static float? Number(string[] words, int i) =>
+		i < words.Length && float.TryParse(words[i], NumberStyles.Float, CultureInfo.InvariantCulture, out var n) ? n : null;
+
+	/// <summary>The stage in words[i], or null where it is missing or not a stage script (0 to 6).</summary>
+	static int? Stage(string[] words, int i) =>
+		i < words.Length && int.TryParse(words[i], out var n) && n >= 0 && n <= 6 ? n : null;
 
 	/// <summary>Runs one typed line and answers what it did.</summary>
 	public static string Command(string[] words)
@@ -36,14 +47,18 @@ public static class Program
 		switch (words[0])
 		{
 			case "wait":
-				EngineLoop.Run(Number(words[1]));
+				if (Number(words, 1) is not float seconds)
+					return "wait S: S seconds";
+				EngineLoop.Run(seconds);
 				return "";
 			case "next":
 				enemy.OnNext();
 				EngineLoop.Step();
 				return "";
 			case "drag":
-				Drag(Number(words[1]), Number(words[2]));
+				if (Number(words, 1) is not float dx || Number(words, 2) is not float dy)
+					return "drag DX DY: two numbers";
+				Drag(dx, dy);
 				return "";
 			case "continue":
 				if (!BattleManager.main.gameOver.activeInHierarchy)
@@ -56,9 +71,13 @@ public static class Program
 				enemy.StaffSkip();
 				return "";
 			case "boss":
-				enemy.GoBoss(int.Parse(words[1]));
+				if (Stage(words, 1) is not int stage)
+					return "boss N: a stage from 0 to 6";
+				enemy.GoBoss(stage);
 				return "stage " + BaseEnemy.enemyNumber;
 			case "lang":
+				if (words.Length < 2 || !Enum.GetNames<MyTextLanguage>().Contains(words[1], StringComparer.OrdinalIgnoreCase))
+					return "lang " + string.Join("|", Enum.GetNames<MyTextLanguage>());
 				SystemConfig.ChangeLanguage(Enum.Parse<MyTextLanguage>(words[1], true));
 				return "";
 			case "ad":

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// One laser: it warns first, then flies, and asks BulletManager to remove it once it has left the

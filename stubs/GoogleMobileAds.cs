@@ -3,7 +3,6 @@
 // non-empty ad unit id unless MobileAds.NoFill is set. Show plays a loaded ad through at once: opening,
 // the reward (reward video only), closed. A banner opens when BannerView.Current.Click() taps it.
 using System;
-using System.Collections.Generic;
 
 namespace GoogleMobileAds.Api
 {
@@ -23,17 +22,11 @@ namespace GoogleMobileAds.Api
 
 	public class AdRequest
 	{
-		public List<string> TestDevices { get; } = new List<string>();
-
 		public class Builder
 		{
 			readonly AdRequest request = new AdRequest();
 
-			public Builder AddTestDevice(string deviceId)
-			{
-				request.TestDevices.Add(deviceId);
-				return this;
-			}
+			public Builder AddTestDevice(string deviceId) => this;
 
 			public AdRequest Build() => request;
 		}
@@ -41,15 +34,7 @@ namespace GoogleMobileAds.Api
 
 	public class AdSize
 	{
-		public static readonly AdSize Banner = new AdSize(320, 50);
-		public int Width { get; }
-		public int Height { get; }
-
-		public AdSize(int width, int height)
-		{
-			Width = width;
-			Height = height;
-		}
+		public static readonly AdSize Banner = new AdSize();
 	}
 
 	public enum AdPosition
@@ -59,7 +44,6 @@ namespace GoogleMobileAds.Api
 
 	public class AdFailedToLoadEventArgs : EventArgs
 	{
-		public string Message { get; set; }
 	}
 
 	/// <summary>
@@ -79,13 +63,11 @@ namespace GoogleMobileAds.Api
 		{
 			if (request == null)
 				throw new ArgumentNullException(nameof(request));
-			var error = !MobileAds.IsInitialized ? "MobileAds not initialized"
-				: string.IsNullOrEmpty(AdUnitId) ? "No ad unit id" : MobileAds.NoFill ? "No fill" : null;
-			loaded = error == null;
+			loaded = MobileAds.IsInitialized && !string.IsNullOrEmpty(AdUnitId) && !MobileAds.NoFill;
 			if (loaded)
 				OnAdLoaded?.Invoke(this, EventArgs.Empty);
 			else
-				OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = error });
+				OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
 		}
 
 		/// <summary>Raises OnAdOpening; an interstitial or reward video is used up by it.</summary>

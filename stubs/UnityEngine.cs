@@ -65,8 +65,6 @@ namespace UnityEngine
 			EngineLoop.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).FirstOrDefault(c => t.IsInstanceOfType(c));
 
 		public static T FindObjectOfType<T>() where T : Object => FindObjectOfType(typeof(T)) as T;
-
-		public override string ToString() => name;
 	}
 
 	public sealed class GameObject : Object
@@ -85,8 +83,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get; private set; }
-		public GameObject gameObject => this;
-		public bool activeSelf => active;
 		public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
 		IEnumerable<GameObject> Tree() => new[] { this }.Concat(transform.children.SelectMany(c => c.gameObject.Tree()));
@@ -183,7 +179,7 @@ namespace UnityEngine
 		public Vector3 localPosition;
 		public Vector3 localScale = Vector3.one;
 
-		public Transform parent { get => parentTransform; set => SetParent(value, true); }
+		public Transform parent => parentTransform;
 
 		// A child's world position follows its parent's.
 		public Vector3 position
@@ -501,7 +497,6 @@ namespace UnityEngine
 
 		public static bool GetMouseButton(int button) => button == 0 && pressed;
 		public static bool GetMouseButtonDown(int button) => button == 0 && pressed && !wasPressed;
-		public static bool GetMouseButtonUp(int button) => button == 0 && !pressed && wasPressed;
 		internal static void EndFrame() => wasPressed = pressed;
 	}
 
@@ -550,7 +545,7 @@ namespace UnityEngine
 		public Sprite sprite;
 	}
 
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorUpdateMode { UnscaledTime }
 
 	public class Animator : Behaviour
 	{
@@ -611,7 +606,6 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public const float Deg2Rad = MathF.PI / 180f;
-		public const float Rad2Deg = 180f / MathF.PI;
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => Clamp(v, 0, 1);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
@@ -646,7 +640,6 @@ namespace UnityEngine
 		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-		public override string ToString() => $"({x:0.0}, {y:0.0})";
 	}
 
 	public struct Vector3
@@ -658,7 +651,6 @@ namespace UnityEngine
 		public static Vector3 down => new Vector3(0, -1, 0);
 		public static Vector3 right => new Vector3(1, 0, 0);
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
-		public static float Distance(Vector3 a, Vector3 b) => MathF.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y) + (a.z - b.z) * (a.z - b.z));
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
@@ -682,7 +674,7 @@ namespace UnityEngine.SceneManagement
 		public string name;
 	}
 
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public static class SceneManager
 	{

@@ -1,5 +1,8 @@
-// The enemy's script, the battle, and each stage played through from the start program's typed lines.
+// The enemy's script, the battle, each stage played through from the start program's typed lines,
+// and the start's answers to slips.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -279,5 +282,34 @@ public class StageTests
 		Assert.False(enemy.skipButton.gameObject.activeInHierarchy);
 		if (stage < 6)
 			Assert.Equal(0, enemy.hpSlider.value);
+	}
+}
+
+public class StartTests
+{
+	[Fact]
+	public void SlipsAreAnsweredWithWhatTheCommandTakesAndTheNextLineStillWorks()
+	{
+		var enemy = Play.Stage(1);
+		foreach (var slip in new[] { "lang Klingon", "lang 1", "lang", "boss 7", "boss -1", "boss", "wait", "wait x", "drag 5", "drag x 5" })
+			Assert.StartsWith(slip.Split(' ')[0] + " ", Play.Do(slip));
+		Assert.Same(enemy, BaseEnemy.main);
+		Play.Do("wait 2");
+		Assert.Equal("Flame Orb appeared!", enemy.enemyMessage.text);
+
+		var printed = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(printed);
+		try
+		{
+			Program.Main(new[] { "9" });
+		}
+		finally
+		{
+			Console.SetOut(console);
+			Environment.ExitCode = 0;
+		}
+		Assert.Equal("the argument is a stage from 0 to 6", printed.ToString().Trim());
+		Assert.Same(enemy, BaseEnemy.main);
 	}
 }
