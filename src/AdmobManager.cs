@@ -164,7 +164,7 @@ public class AdmobManager : BaseAds
 	// show banner
 	public void ShowBanner()
 	{
-		if (bannerView == null)
+		if (bannerView == null || isBannerLoadFailed)
 			ReloadBanner();
 		if (bannerView != null)
 		{
@@ -299,7 +299,8 @@ public class AdmobManager : BaseAds
 	public void HideBanner()
 	{
 		boolBannerShow = false;
-		bannerView.Hide();
+		if (bannerView != null)
+			bannerView.Hide();
 	}
 
 	// destroy banner
@@ -324,16 +325,16 @@ public class AdmobManager : BaseAds
 			bannerView.Hide();
 			bannerView.Destroy();
 		}
-		// A fresh banner replaces the old one on every reload; handlers are attached after LoadAd.
+		// A fresh banner replaces the old one on every reload; handlers are attached before LoadAd.
 		bannerView = new BannerView(adBannerUnitId, AdSize.Banner, AdPosition.Bottom);
-		bannerView.LoadAd(CreateAdRequest());
+		isBannerLoadFailed = false;
 		// Called when an ad request has successfully loaded.
 		bannerView.OnAdLoaded += HandleAdLoaded;
 		// Called when an ad request failed to load.
 		bannerView.OnAdFailedToLoad += HandleAdFailedToLoad;
 		// Called when an ad is clicked.
 		bannerView.OnAdOpening += HandleBannerAdOpening;
-		
+		bannerView.LoadAd(CreateAdRequest());
 	}
 
 	private void ReloadInterstitial(ref InterstitialAd ad)
@@ -434,6 +435,11 @@ public class AdmobManager : BaseAds
 					rewardReloadCnt [i] = 0.0f;
 				}
 			}
+		}
+		// A failed banner is loaded again at the next ShowBanner.
+		else if (sender == bannerView)
+		{
+			isBannerLoadFailed = true;
 		}
 	}
 

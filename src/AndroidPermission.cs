@@ -3,5 +3,6 @@
 /// </summary>
 public enum AndroidPermission
 {
+	READ_EXTERNAL_STORAGE,
 	WRITE_EXTERNAL_STORAGE,
 }

@@ -75,10 +75,10 @@ public static class AndroidUtil
 			
 			var state = getExternalStorageState();
 			
-			// Read access also accepts a read-only mount.
+			// Read access also accepts a read-only mount, and the read permission or the write one.
 			if (state == "mounted" || state == "mounted_ro")
 			{
-				if (checkSelfPermission(AndroidPermission.WRITE_EXTERNAL_STORAGE))
+				if (checkSelfPermission(AndroidPermission.READ_EXTERNAL_STORAGE) || checkSelfPermission(AndroidPermission.WRITE_EXTERNAL_STORAGE))
 				{
 					return true;
 				}

@@ -60,6 +60,8 @@ public class AdsTests
 		Ads();
 		Assert.Equal("banner shown: True", Play.Do("ad banner"));
 		Assert.Equal("banner shown: False", Play.Do("ad hide"));
+		typeof(AdmobManager).GetMethod("DestroyBanner", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(AdmobManager.Instance, null);
+		Assert.Equal("banner shown: False", Play.Do("ad hide"));
 	}
 
 	[Fact]
@@ -117,17 +119,19 @@ public class AdsTests
 	}
 
 	[Fact]
-	public void FailedLoadsAreTriedAgainAfterThreeSeconds()
+	public void FailedLoadsAreTriedAgainAfterThreeSecondsAndTheBannerAtItsNextShow()
 	{
 		try
 		{
 			var ads = Ads(true);
-			Assert.False(ads.IsLoadedInterstitial() || ads.IsLoadedReward());
+			Assert.False(ads.IsLoadedInterstitial() || ads.IsLoadedReward() || BannerView.Current.IsLoaded());
 			MobileAds.NoFill = false;
 			Play.Do("wait 2.9");
 			Assert.False(ads.IsLoadedInterstitial() || ads.IsLoadedReward());
 			Play.Do("wait 0.2");
 			Assert.True(ads.IsLoadedInterstitial() && ads.IsLoadedReward());
+			Play.Do("ad banner");
+			Assert.True(BannerView.Current.IsLoaded());
 		}
 		finally
 		{
