@@ -56,7 +56,7 @@ public class BaseEnemy : DataBase {
 
             // Concatenating with an empty string turns the cell into a string, so a null cell
             // becomes "" and never a null func.
-            func = string.Empty + aa[0];
+            func = string.Empty + cells[0];
             switch (func) {
                 case "@muteki": datamuteki = new DataMuteki(); break;
                 case "@hp": datahp = new DataHP(); break;
@@ -79,7 +79,7 @@ public class BaseEnemy : DataBase {
     public class DataName {
         public int textID;
         public DataName() {
-            textID = CsvReader.Int(aa[1]);
+            textID = CsvReader.Int(cells[1]);
         }
     }
 
@@ -87,36 +87,36 @@ public class BaseEnemy : DataBase {
         public int textID;
         public int type;
         public DataMessage() {
-            textID = CsvReader.Int(aa[1]);
-            type = CsvReader.Int(aa[2]);
+            textID = CsvReader.Int(cells[1]);
+            type = CsvReader.Int(cells[2]);
         }
     }
 
     public class DataJump {
         public string text;
         public DataJump() {
-            text = string.Empty + aa[1];
+            text = string.Empty + cells[1];
         }
     }
 
     public class DataHP {
         public int hp;
         public DataHP() {
-            hp = CsvReader.Int(aa[1]);
+            hp = CsvReader.Int(cells[1]);
         }
     }
 
     public class DataMuteki {
         public int muteki;
         public DataMuteki() {
-            muteki = CsvReader.Int(aa[1]);
+            muteki = CsvReader.Int(cells[1]);
         }
     }
 
     public class DataGraphic {
         public int gid;
         public DataGraphic() {
-            gid = CsvReader.Int(aa[1]);
+            gid = CsvReader.Int(cells[1]);
         }
     }
 
@@ -137,16 +137,16 @@ public class BaseEnemy : DataBase {
         /// Columns are read by fixed position 1 to 10. A row for this command needs all of them.
         /// </summary>
         public DataAttack() {
-            type = CsvReader.Int(aa[1]);
-            sideDir = CsvReader.Int(aa[2]);
-            sidePos = CsvReader.Int(aa[3]);
-            sidePosAdd = CsvReader.Int(aa[4]);
-            bulletDir = CsvReader.Int(aa[5]);
-            bulletDirAdd = CsvReader.Int(aa[6]);
-            wait = CsvReader.Float(aa[7]);
-            speedrate = CsvReader.Float(aa[8]);
-            weight = CsvReader.Int(aa[9]);
-            length = CsvReader.Int(aa[10]);
+            type = CsvReader.Int(cells[1]);
+            sideDir = CsvReader.Int(cells[2]);
+            sidePos = CsvReader.Int(cells[3]);
+            sidePosAdd = CsvReader.Int(cells[4]);
+            bulletDir = CsvReader.Int(cells[5]);
+            bulletDirAdd = CsvReader.Int(cells[6]);
+            wait = CsvReader.Float(cells[7]);
+            speedrate = CsvReader.Float(cells[8]);
+            weight = CsvReader.Int(cells[9]);
+            length = CsvReader.Int(cells[10]);
         }
     }
 
@@ -165,15 +165,15 @@ public class BaseEnemy : DataBase {
         /// The column order differs from the field order: wait is column 8 and pc is column 9.
         /// </summary>
         public DataAttackFront() {
-            weight = CsvReader.Int(aa[1]);
-            length = CsvReader.Int(aa[2]);
-            speedrate = CsvReader.Float(aa[3]);
-            left = CsvReader.Float(aa[4]);
-            right = CsvReader.Float(aa[5]);
-            max = CsvReader.Int(aa[6]);
-            order = CsvReader.Int(aa[7]);
-            wait = CsvReader.Float(aa[8]);
-            pc = CsvReader.Int(aa[9]);
+            weight = CsvReader.Int(cells[1]);
+            length = CsvReader.Int(cells[2]);
+            speedrate = CsvReader.Float(cells[3]);
+            left = CsvReader.Float(cells[4]);
+            right = CsvReader.Float(cells[5]);
+            max = CsvReader.Int(cells[6]);
+            order = CsvReader.Int(cells[7]);
+            wait = CsvReader.Float(cells[8]);
+            pc = CsvReader.Int(cells[9]);
         }
     }
 
@@ -190,19 +190,19 @@ public class BaseEnemy : DataBase {
         /// compares with hpp.
         /// </summary>
         public DataJumpif() {
-            string[] w = (aa[1] as string).Split('=');
+            string[] w = (cells[1] as string).Split('=');
             min = int.Parse(w[1].Replace("%", string.Empty));
-            w = (aa[2] as string).Split('=');
+            w = (cells[2] as string).Split('=');
             max = int.Parse(w[1].Replace("%", string.Empty));
 
             // From column 3 on, each cell is "label=weight". Reading stops at the first empty
             // cell. The last column is never read because the loop stops at Count-1.
-            for (int i = 3; i < aa.Count - 1; i++) {
-                if (string.Empty + aa[i] == string.Empty) {
+            for (int i = 3; i < cells.Count - 1; i++) {
+                if (string.Empty + cells[i] == string.Empty) {
                     break;
                 }
 
-                w = (aa[i] as string).Split('=');
+                w = (cells[i] as string).Split('=');
                 rabel.Add(w[0]);
                 // Weights are parsed as int and stored as float, so "40.5%" would make int.Parse
                 // throw.
@@ -219,12 +219,12 @@ public class BaseEnemy : DataBase {
 
             // Same "label=weight" layout as @jump_if, but it starts at column 1 and has no HP
             // range.
-            for (int i = 1; i < aa.Count - 1; i++) {
-                if (string.Empty + aa[i] == string.Empty) {
+            for (int i = 1; i < cells.Count - 1; i++) {
+                if (string.Empty + cells[i] == string.Empty) {
                     break;
                 }
 
-                w = (aa[i] as string).Split('=');
+                w = (cells[i] as string).Split('=');
                 rabel.Add(w[0]);
                 percent.Add(int.Parse(w[1].Replace("%", string.Empty)));
             }
@@ -234,7 +234,7 @@ public class BaseEnemy : DataBase {
     public class DataJumpif3 {
         public string rabel;
         public DataJumpif3() {
-            rabel = aa[1] as string;
+            rabel = cells[1] as string;
         }
     }
 
@@ -1460,7 +1460,7 @@ public class BaseEnemy : DataBase {
     public SpriteMask laserMask;
     public Sprite mask2;
 
-    IEnumerator Test() {
+    IEnumerator CreateSigns() {
         yield return new WaitForEndOfFrame ();
         for ( int i = 0; i < data.Count; i++ ) {
             if ("@jump_if" == data [i].func ) {
@@ -1488,7 +1488,7 @@ public class BaseEnemy : DataBase {
             if (signParent.gameObject.activeInHierarchy) {
                 isSign = true;
 
-                StartCoroutine (Test ());
+                StartCoroutine (CreateSigns ());
             }
         }
     }
@@ -1621,8 +1621,8 @@ public class BaseEnemy : DataBase {
         }
     }
 
-    public void GoBoss(int p1) {
-        enemyNumber = p1;
+    public void GoBoss(int number) {
+        enemyNumber = number;
         SceneManager.LoadScene("Battle");
     }
 

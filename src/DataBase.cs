@@ -10,14 +10,14 @@ public class DataBase : MonoBehaviour {
     /// <summary>
     /// The cells of the row being built, as strings. Each data constructor reads them.
     /// </summary>
-    public static List<object> aa = new List<object>();
+    public static List<object> cells = new List<object>();
 
     /// <summary>
     /// Adds one new T per row, keyed 0, 1, 2, ... in row order.
     /// </summary>
     public void LoadData2<T>(TextAsset csv, Dictionary<int, T> data) where T : new() {
         foreach (List<string> row in CsvReader.Read(csv.text)) {
-            aa = new List<object>(row);
+            cells = new List<object>(row);
             data.Add(data.Count, new T());
         }
     }
