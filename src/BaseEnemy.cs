@@ -506,7 +506,7 @@ public class BaseEnemy : DataBase {
             // and is clamped to 1.
             int hpp = 0;
             if (hpnow > 0) {
-                hpp = (int)(((float)hpnow / (float)hpmax) * 100.0f);
+                hpp = (int)(((float)hpnow / hpmax) * 100.0f);
                 if (hpp <= 0) {
                     hpp = 1;
                 }
@@ -530,8 +530,6 @@ public class BaseEnemy : DataBase {
 
                         yield return null;
 
-
-                        string textPlayerAttack = BaseText.data[11203].text.GetText();
 
                         messageID = 11203;
                         MessageUpdate();
@@ -580,7 +578,7 @@ public class BaseEnemy : DataBase {
 
                         int hpp2 = 0;
                         if (truehp > 0) {
-                            hpp2 = (int)(((float)truehp / (float)hpmax) * 100.0f);
+                            hpp2 = (int)(((float)truehp / hpmax) * 100.0f);
                             if (hpp2 <= 0) {
                                 hpp2 = 1;
                             }
@@ -619,9 +617,9 @@ public class BaseEnemy : DataBase {
                             // float division for the slider. Example: 55 damage gives 20 steps of
                             // 2 on the text (up to 40), while the slider goes down by 2.75 each
                             // step to exactly 55. The true total is written after the loop.
-                            BattleManager.main.PowerDown((int)((float)damageTarget / (float)cutnum));
+                            BattleManager.main.PowerDown((int)((float)damageTarget / cutnum));
 
-                            damage += (int)((float)damageTarget / (float)cutnum);
+                            damage += (int)((float)damageTarget / cutnum);
 
                             if (damage > damageTarget) {
                                 damage = damageTarget;
@@ -629,7 +627,7 @@ public class BaseEnemy : DataBase {
 
                             enemyDamage.text = string.Empty + (int)(damage);
 
-                            hpsub -= (float)damageTarget / (float)cutnum;
+                            hpsub -= (float)damageTarget / cutnum;
                             if (hpsub < 0) {
                                 hpsub = 0;
                             }
@@ -712,9 +710,9 @@ public class BaseEnemy : DataBase {
                         // 0 over 12 steps of 0.03 s.
                         int kaisu = 12;
                         for (int i = 0; i < kaisu; i++) {
-                            float scale = 1 + ((1.5f / (float)(kaisu - 1)) * (float)i);
+                            float scale = 1 + ((1.5f / (kaisu - 1)) * i);
                             enemyGhost.rectTransform.localScale = new Vector3(scale, scale, 1);
-                            enemyGhost.color = new Color(1, 1, 1, 1.0f - ((1.0f / (float)(kaisu - 1)) * (float)i)); ;
+                            enemyGhost.color = new Color(1, 1, 1, 1.0f - ((1.0f / (kaisu - 1)) * i));
                             yield return new WaitForSeconds(0.03f);
                         }
 
@@ -856,7 +854,7 @@ public class BaseEnemy : DataBase {
 
                         LaserManager.isSokushiNot = false;
 
-                        enemyImage.sprite = GetSprite("enemy_" + (gid * 7)); ;
+                        enemyImage.sprite = GetSprite("enemy_" + (gid * 7));
 
                         enemyImage.rectTransform.anchoredPosition = Vector3.zero;
 
@@ -896,7 +894,7 @@ public class BaseEnemy : DataBase {
                             enemyImage.sprite = boss_out[i];
                             // For n frames, each frame is held for 1/(n-1) seconds. Example: 5
                             // frames are held 0.25 s each, about 1.25 s in all.
-                            yield return new WaitForSeconds(1.0f / (float)(boss_out.Length - 1));
+                            yield return new WaitForSeconds(1.0f / (boss_out.Length - 1));
                         }
                         enemyImage.color = new Color(1, 1, 1, 0);
 
@@ -911,7 +909,7 @@ public class BaseEnemy : DataBase {
                         enemyImage.color = new Color(1, 1, 1, 1);
                         for (int i = 0; i < boss_out2.Length; i++) {
                             enemyImage.sprite = boss_out2[i];
-                            yield return new WaitForSeconds(1.0f / (float)(boss_out2.Length - 1));
+                            yield return new WaitForSeconds(1.0f / (boss_out2.Length - 1));
                         }
                         enemyImage.color = new Color(1, 1, 1, 0);
 
@@ -1016,7 +1014,6 @@ public class BaseEnemy : DataBase {
                         float allsize = endroll.rect.height + 480;
                         float endrolltime = 70;
                         float framemax = 685;
-                        float adis = endrolltime / allsize;
                         bool hanareru = false;
                         endroll.gameObject.SetActive(true);
                         BattleManager.main.HideButton();
@@ -1101,7 +1098,7 @@ public class BaseEnemy : DataBase {
                         playerImage.sprite = soseiSprite[0];
                         Vector3 ppos = playerPosition.position;
                         for (int i = 0; i < 5; i++) {
-                            playerPosition.position = ppos + (Vector3.right * (float)(i % 2));
+                            playerPosition.position = ppos + (Vector3.right * (i % 2));
                             yield return new WaitForSeconds(0.12f);
                         }
                         break;
@@ -1128,7 +1125,7 @@ public class BaseEnemy : DataBase {
                         for (int i = 0; i < 13; i++) {
                             float rate = 0;
                             if (i > 0) {
-                                rate = (float)i / 12.0f;
+                                rate = i / 12.0f;
                             }
                             logos[logonum].alpha = rate;
                             yield return new WaitForSeconds(0.083333333333333333333333333333333f);
@@ -1142,7 +1139,7 @@ public class BaseEnemy : DataBase {
                         for (int i = 0; i < 13; i++) {
                             float rate = 0;
                             if (i > 0) {
-                                rate = (float)i / 12.0f;
+                                rate = i / 12.0f;
                             }
                             logos[logonum].alpha = 1 - rate;
                             yield return new WaitForSeconds(0.083333333333333333333333333333333f);
@@ -1177,7 +1174,7 @@ public class BaseEnemy : DataBase {
                         for (int i = 0; i < 13; i++) {
                             float rate = 0;
                             if (i > 0) {
-                                rate = (float)i / 12.0f;
+                                rate = i / 12.0f;
                             }
                             Color c = staff_black.color;
                             c.a = rate;
@@ -1501,7 +1498,7 @@ public class BaseEnemy : DataBase {
             if (!isAnimeStop) {
                 int hpp = 0;
                 if (hpnow > 0) {
-                    hpp = (int)(((float)hpnow / (float)hpmax) * 100.0f);
+                    hpp = (int)(((float)hpnow / hpmax) * 100.0f);
                     if (hpp <= 0) {
                         hpp = 1;
                     }
@@ -1539,7 +1536,7 @@ public class BaseEnemy : DataBase {
         if (!isAnimeStop) {
             int hpp = 0;
             if (hpnow > 0) {
-                hpp = (int)(((float)hpnow / (float)hpmax) * 100.0f);
+                hpp = (int)(((float)hpnow / hpmax) * 100.0f);
                 if (hpp <= 0) {
                     hpp = 1;
                 }
@@ -1743,7 +1740,7 @@ public class BaseEnemy : DataBase {
         for (int i = 0; i < 13; i++) {
             float rate = 0;
             if (i > 0) {
-                rate = (float)i / 12.0f;
+                rate = i / 12.0f;
             }
             skipButton.alpha = rate;
             yield return new WaitForSeconds(0.083333333333333333333333333333333f);
