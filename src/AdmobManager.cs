@@ -19,8 +19,7 @@ public class AdmobManager : BaseAds
 			// once; a scene with no AdmobManager makes this throw.
 			if (_instance == null)
 			{
-				var t = typeof(AdmobManager);
-				_instance = FindObjectOfType(t) as AdmobManager;
+				_instance = FindObjectOfType<AdmobManager>();
 				
 				DontDestroyOnLoad(_instance.gameObject);
 				_instance.InitAds();
@@ -180,12 +179,12 @@ public class AdmobManager : BaseAds
 	public override IEnumerator ShowInterstitial(AdsInterstitialCallback callback = null, bool isSaveLastTime = true)
 	{
 		#region check interstitialAds loaded			-			wait
-		var b = false;
+		var isLoaded = false;
 		int id = -1;
 
 		// Polls every half second in real time until any slot is loaded; this never ends if
 		// nothing ever loads.
-		while (!(b))
+		while (!isLoaded)
 		{
 			// for
 			for (int i = 0; i < MAX_INTERSTITIAL; ++ i)
@@ -194,23 +193,23 @@ public class AdmobManager : BaseAds
 					continue;
 				if (interstitialAds [i].IsLoaded())
 				{
-					b = true;
+					isLoaded = true;
 					id = i;
 					break;
 				}
 			}
 			// ^ for
-			if (!b)
+			if (!isLoaded)
 				yield return new WaitForSecondsRealtime(0.5f);
 		}
 		#endregion						- interstitialAds loaded
 
-		if (b)
+		if (isLoaded)
 		{
 			isInterstitialClosed [id] = false;
 			// A new handler is added on every show; this works only because the closed ad is
 			// replaced by a fresh object in ReloadInterstitial.
-			interstitialAds[id].OnAdClosed += (object handler, EventArgs EventArgs) =>
+			interstitialAds[id].OnAdClosed += (object sender, EventArgs args) =>
 			{
 				isInterstitialClosed [id] = true;
 				if (isSaveLastTime)
@@ -246,10 +245,10 @@ public class AdmobManager : BaseAds
 	public override IEnumerator ShowReward(AdsRewardCallback callback = null)
 	{
 		#region check rewardAds loaded			-			wait
-		var b = false;
+		var isLoaded = false;
 		int id = -1;
 		
-		while (!(b))
+		while (!isLoaded)
 		{
 			// for
 			for (int i = 0; i < MAX_REWARD; ++ i)
@@ -258,13 +257,13 @@ public class AdmobManager : BaseAds
 					continue;
 				if (rewardAds [i].IsLoaded())
 				{
-					b = true;
+					isLoaded = true;
 					id = i;
 					break;
 				}
 			}
 			// ^ for
-			if (!b)
+			if (!isLoaded)
 				yield return new WaitForSecondsRealtime(0.5f);
 		}
 		#endregion						- rewardAds loaded
@@ -273,7 +272,7 @@ public class AdmobManager : BaseAds
 		// started this show.
 		rewardAdsCallback[id] = callback;
 
-		if (b)
+		if (isLoaded)
 		{
 			isRewardClosed [id] = false;
 			isRewarded[id] = false;
@@ -388,19 +387,19 @@ public class AdmobManager : BaseAds
 
 	private AdRequest CreateAdRequest()
 	{
-		var build = new AdRequest.Builder();
-		var ss = new string[]
+		var builder = new AdRequest.Builder();
+		var testDeviceIds = new string[]
 		{
 			"EB32D0062E282793E2E7E03C3EA4DDAF",
 			"DFEA32F7D8ABBF1DE30F0BA83B72ABDA",
 			"5FAC672128A230AD7B98184BD788889C",
 			"6928279F1146A80483CC2CD6FD468A7A",
 		};
-		foreach(var s in ss)
+		foreach(var testDeviceId in testDeviceIds)
 		{
-			build.AddTestDevice(s);
+			builder.AddTestDevice(testDeviceId);
 		}
-		return build.Build();
+		return builder.Build();
 	}
 
 	private void HandleAdFailedToLoad(object sender, AdFailedToLoadEventArgs e)

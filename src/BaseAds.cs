@@ -8,7 +8,7 @@ using UnityEngine;
 public abstract class BaseAds : MonoBehaviour
 {
 	/// <summary>
-	/// Public inspector flags, not read in the shown code.
+	/// Public inspector flags that no script reads.
 	/// </summary>
 	public bool V;
 	public bool D;
